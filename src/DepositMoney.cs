@@ -1,5 +1,6 @@
 using System;
 using SpaceBuilder.Components;
+using System.Web.UI;
 using System.Web.UI.WebControls;
 using SpaceBuilder.Controls.Utils;
 using System.Web.UI.HtmlControls;
