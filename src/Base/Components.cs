@@ -101,10 +101,14 @@ namespace SpaceBuilder.Components
     /// </summary>
     internal static class Database
     {
-        public static DbConnection Open()
+        static Database()
         {
             string dataDirectory = Environment.GetEnvironmentVariable("SITE_DATA");
             if (!string.IsNullOrEmpty(dataDirectory)) AppDomain.CurrentDomain.SetData("DataDirectory", dataDirectory);
+        }
+
+        public static DbConnection Open()
+        {
             ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings["SiteDatabase"];
             DbConnection connection = DbProviderFactories.GetFactory(settings.ProviderName).CreateConnection();
             connection.ConnectionString = settings.ConnectionString;
