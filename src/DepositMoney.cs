@@ -50,8 +50,9 @@ namespace SpaceBuilder.Trades.Controls
 
         protected void DepositImageButton_Click(object sender, EventArgs e)
         {
-            // float.Parse throws on empty or non-numeric input, so such input is not handled here.
-            float depositSum = float.Parse(tradeSum.Text);
+            float depositSum;
+            // Empty or non-numeric input ends the click without creating a record.
+            if (!float.TryParse(tradeSum.Text, out depositSum)) return;
             // NaN, infinite or non-positive amounts end the click without creating a record.
             if (float.IsNaN(depositSum) || float.IsInfinity(depositSum) || depositSum <= 0f) return;
 

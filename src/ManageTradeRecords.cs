@@ -106,7 +106,7 @@ namespace SpaceBuilder.Trades.Controls
             tradeQuery.TradeTypeGroup = this.TradeTypeGroup;
             tradeQuery.TradeStatusGroup = this.TradeStatusGroup;
 
-            // Buy is titled as income and Sell as spending; an unlisted group leaves the title
+            // Buy is titled as spending and Sell as income; an unlisted group leaves the title
             // unset.
             switch (this.TradeTypeGroup)
             {
@@ -115,12 +115,12 @@ namespace SpaceBuilder.Trades.Controls
                     this.SetPageTitle("进行中的交易");
                     break;
                 case TradeTypeGroup.Buy:
-                    if (pageTitle != null) pageTitle.Text = "收入的交易";
-                    this.SetPageTitle("收入的交易");
-                    break;
-                case TradeTypeGroup.Sell:
                     if (pageTitle != null) pageTitle.Text = "支出的交易";
                     this.SetPageTitle("支出的交易");
+                    break;
+                case TradeTypeGroup.Sell:
+                    if (pageTitle != null) pageTitle.Text = "收入的交易";
+                    this.SetPageTitle("收入的交易");
                     break;
             }
 

@@ -39,7 +39,8 @@ namespace Site.Tests
             int userID = site.AddMember("depositor");
             Browser browser = new Browser(site).SignIn("depositor");
             browser.Get("/DepositMoney.aspx?UserDomainName=depositor");
-            foreach (string sum in new[] { "0", "-5", "50" }) browser.Post("TradeSum", sum, "DepositImageButton.x", "5", "DepositImageButton.y", "5");
+            foreach (string sum in new[] { "0", "-5", "", "50" })
+                Assert.Equal(HttpStatusCode.OK, browser.Post("TradeSum", sum, "DepositImageButton.x", "5", "DepositImageButton.y", "5"));
 
             Assert.Contains("/stubs/PayGateway.aspx", browser.Url);
             Assert.Contains("金额：50", browser.Html);
