@@ -11,7 +11,7 @@ namespace SpaceBuilder.Trades.Controls
 {
     public class DepositMoney : TradeAdminControl
     {
-        private SBContext wlContext;
+        private SBContext sbContext;
         private Literal pageTitle;
         private TextBox tradeSum;
         private ImageButton depositImageButton;
@@ -21,7 +21,7 @@ namespace SpaceBuilder.Trades.Controls
             if (this.SkinName == null) this.ExternalSkinFileName = "Commons/Skin-DepositMoney.ascx";
             else this.ExternalSkinFileName = this.SkinName;
 
-            wlContext = SBContext.Current;
+            sbContext = SBContext.Current;
             base.OnInit(e);
         }
 

@@ -9,7 +9,7 @@ namespace SpaceBuilder.Trades.Controls
 {
     public class DrawMoney : TradeAdminControl
     {
-        private SBContext wlContext;
+        private SBContext sbContext;
         private Literal pageTitle;
         private Literal pageSubTitle;
         private StatusMessage statusMessage;
@@ -24,7 +24,7 @@ namespace SpaceBuilder.Trades.Controls
             if (this.SkinName == null) this.ExternalSkinFileName = "Commons/Skin-DrawMoney.ascx";
             else this.ExternalSkinFileName = this.SkinName;
 
-            wlContext = SBContext.Current;
+            sbContext = SBContext.Current;
             base.OnInit(e);
         }
 

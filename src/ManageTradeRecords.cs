@@ -18,7 +18,7 @@ namespace SpaceBuilder.Trades.Controls
         private TradeTypeGroup tradeTypeGroup = TradeTypeGroup.Default;
         private TradeStatusGroup tradeStatusGroup = TradeStatusGroup.Default;
 
-        private SBContext wlContext;
+        private SBContext sbContext;
         private Literal pageTitle;
         private HtmlTable toolbarTable;
         private LinkButton allTradeButton;
@@ -34,7 +34,7 @@ namespace SpaceBuilder.Trades.Controls
             if (this.SkinName == null) this.ExternalSkinFileName = "Commons/Skin-ManageTradeRecords.ascx";
             else this.ExternalSkinFileName = this.SkinName;
 
-            wlContext = SBContext.Current;
+            sbContext = SBContext.Current;
             base.OnInit(e);
         }
 
@@ -44,10 +44,10 @@ namespace SpaceBuilder.Trades.Controls
 
             // Values of 0 or below keep the Default group; positive values are cast unchecked, so
             // an undefined number reaches the query as is.
-            if (wlContext.GetIntFromQueryString("TradeTypeGroup", 0) > 0)
-                this.TradeTypeGroup = (TradeTypeGroup)wlContext.GetIntFromQueryString("TradeTypeGroup", 0);
-            if (wlContext.GetIntFromQueryString("TradeStatusGroup", 0) > 0)
-                this.TradeStatusGroup = (TradeStatusGroup)wlContext.GetIntFromQueryString("TradeStatusGroup", 0);
+            if (sbContext.GetIntFromQueryString("TradeTypeGroup", 0) > 0)
+                this.TradeTypeGroup = (TradeTypeGroup)sbContext.GetIntFromQueryString("TradeTypeGroup", 0);
+            if (sbContext.GetIntFromQueryString("TradeStatusGroup", 0) > 0)
+                this.TradeStatusGroup = (TradeStatusGroup)sbContext.GetIntFromQueryString("TradeStatusGroup", 0);
 
             // Only the first request binds; postbacks come from the toolbar buttons, which
             // redirect anyway.
